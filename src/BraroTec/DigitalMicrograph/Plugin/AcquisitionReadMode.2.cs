@@ -1,0 +1,19 @@
+using System.Runtime.InteropServices;
+
+namespace BraroTec.DigitalMicrograph.Plugin {
+    #pragma warning disable 1591
+    
+    
+    /// <summary>
+    /// Numbering starts at 0 with linear read-out.
+    /// </summary>
+    [TypeIdentifier("F724053D-1F09-4AA5-8A26-A7BBFE1BB261", "BraroTec.DigitalMicrograph.Plugin.AcquisitionReadMode")]
+    public enum AcquisitionReadMode {
+        
+        AcquisitionReadMode_Linear = 0,
+        
+        AcquisitionReadMode_Counting = 1,
+        
+        AcquisitionReadMode_CountingAndSuperResolution = 2,
+    }
+}
