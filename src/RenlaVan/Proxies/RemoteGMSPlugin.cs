@@ -40,6 +40,7 @@ namespace RenlaVan.Proxies
         private Dispatcher DispatcherForNotifications { get; }
         private DisposeStack DisposeStackForNotifications { get; }
 
+        private RemoteAcquisitionProxy RemoteAcquisitionProxy { get; set; }
         private RemoteDiagnosticsProxy RemoteDiagnosticsProxy { get; set; }
         private RemoteIntegratedImageProxy RemoteIntegratedImageProxy { get; set; }
 

@@ -7,7 +7,6 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// <summary>
     /// Values start at 1, so a default zero is not a valid processing option.
     /// </summary>
-    [TypeIdentifier("F724053D-1F09-4AA5-8A26-A7BBFE1BB261", "BraroTec.DigitalMicrograph.Plugin.AcquisitionProcessingOption")]
     public enum AcquisitionProcessingOption {
         
         AcquisitionProcessingOption_Unprocessed = 1,

@@ -7,7 +7,6 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// <summary>
     /// Numbering starts at 0 with linear read-out.
     /// </summary>
-    [TypeIdentifier("F724053D-1F09-4AA5-8A26-A7BBFE1BB261", "BraroTec.DigitalMicrograph.Plugin.AcquisitionReadMode")]
     public enum AcquisitionReadMode {
         
         AcquisitionReadMode_Linear = 0,

@@ -7,7 +7,6 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// <summary>
     /// Values are fixed by the COM type library and must not be renumbered.
     /// </summary>
-    [TypeIdentifier("F724053D-1F09-4AA5-8A26-A7BBFE1BB261", "BraroTec.DigitalMicrograph.Plugin.FractionsFileFormat")]
     public enum FractionsFileFormat {
         
         FractionsFileFormat_MRC_STACK = 0,

@@ -11,7 +11,6 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// the server's type library and must not be renumbered.
     /// </summary>
     [Guid("56C652DE-583F-490E-B4C1-60DDEEB2BAA0")]
-    [TypeIdentifier]
     [ComImport()]
     public interface IAcquisition {
         

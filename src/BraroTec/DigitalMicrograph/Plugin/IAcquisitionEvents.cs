@@ -10,8 +10,6 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// Event view of IAcquisitionEvents so that managed code can subscribe with ordinary C# events.
     /// </summary>
     [ComEventInterface(typeof(IAcquisitionEvents), typeof(IAcquisitionEvents))]
-    [TypeIdentifier("D8334401-A776-427C-BB05-C34841CB9E13", "BraroTec.DigitalMicrograph.Plugin.IAcquisitionEvents_Event")]
-    [ComImport()]
     public interface IAcquisitionEvents_Event {
         event IAcquisitionEvents_EventShuttingDownEventHandler EventShuttingDown;
         
@@ -27,7 +25,6 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// </summary>
     [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [Guid("505C3537-EC07-4346-9C05-C438B8B6C65C")]
-    [TypeIdentifier()]
     [ComImport()]
     public interface IAcquisitionEvents {
         
@@ -55,15 +52,11 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// Delegate signatures must match the sink methods' single int parameter for the event binding
     /// to work.
     /// </summary>
-    [TypeIdentifier("D8334401-A776-427C-BB05-C34841CB9E13", "BraroTec.DigitalMicrograph.Plugin.IAcquisitionEvents_EventAcquisitionFinishedEventHandler")]
     public delegate void IAcquisitionEvents_EventAcquisitionFinishedEventHandler([In()] int value);
     
-    [TypeIdentifier("D8334401-A776-427C-BB05-C34841CB9E13", "BraroTec.DigitalMicrograph.Plugin.IAcquisitionEvents_EventExposureFinishedEventHandler")]
     public delegate void IAcquisitionEvents_EventExposureFinishedEventHandler([In()] int value);
     
-    [TypeIdentifier("D8334401-A776-427C-BB05-C34841CB9E13", "BraroTec.DigitalMicrograph.Plugin.IAcquisitionEvents_EventShuttingDownEventHandler")]
     public delegate void IAcquisitionEvents_EventShuttingDownEventHandler([In()] int value);
     
-    [TypeIdentifier("D8334401-A776-427C-BB05-C34841CB9E13", "BraroTec.DigitalMicrograph.Plugin.IAcquisitionEvents_EventStorageFinishedEventHandler")]
     public delegate void IAcquisitionEvents_EventStorageFinishedEventHandler([In()] int value);
 }

@@ -10,7 +10,6 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// Diagnostics interface that reports versions and routes text messages to DigitalMicrograph.
     /// </summary>
     [Guid("0AAE5689-8EA3-4945-80AE-142093BD262A")]
-    [TypeIdentifier]
     [ComImport()]
     public interface IDiagnostics {
         /// <summary>

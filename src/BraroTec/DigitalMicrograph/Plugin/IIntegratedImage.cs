@@ -11,7 +11,6 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// array.
     /// </summary>
     [Guid("756F9080-EDF3-4910-A0E7-7ADFFCF37BA7")]
-    [TypeIdentifier]
     [ComImport()]
     public interface IIntegratedImage {
         

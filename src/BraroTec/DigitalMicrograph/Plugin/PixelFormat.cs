@@ -7,7 +7,6 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// <summary>
     /// Zero marks an unknown format; the other values must match the COM type library exactly.
     /// </summary>
-    [TypeIdentifier("F724053D-1F09-4AA5-8A26-A7BBFE1BB261", "BraroTec.DigitalMicrograph.Plugin.PixelFormat")]
     public enum PixelFormat {
         
         PixelFormat_Unknown = 0,

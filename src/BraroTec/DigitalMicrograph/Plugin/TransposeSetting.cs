@@ -8,7 +8,6 @@ namespace BraroTec.DigitalMicrograph.Plugin {
     /// Several names share one value, for example Rotate180FlipXY and RotateNoneFlipNone are both
     /// 0, so converting a value to a name can return either alias.
     /// </summary>
-    [TypeIdentifier("F724053D-1F09-4AA5-8A26-A7BBFE1BB261", "BraroTec.DigitalMicrograph.Plugin.TransposeSetting")]
     public enum TransposeSetting {
         
         TransposeSetting_RotateNoneFlipNone = 0,

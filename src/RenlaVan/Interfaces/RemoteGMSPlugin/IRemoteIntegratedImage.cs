@@ -1,0 +1,7 @@
+namespace RenlaVan.Interfaces.RemoteGMSPlugin
+{
+    public interface IRemoteIntegratedImage
+    {
+        byte[] GetIntegratedImage();
+    }
+}

@@ -1,0 +1,148 @@
+// Stand-in for the remote GMS plugin server: hosts the three services on net.tcp at localhost.
+// It starts and stops in-process, so tests use it as the program below does.
+using System;
+using System.IO;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
+using System.Xml;
+using RenlaVan.Interfaces.RemoteGMSPlugin;
+using RenlaVan.Interfaces.WCF;
+
+namespace RenlaVan.Stubs.RemoteGMSPluginServer
+{
+    public sealed class StandInServer : IDisposable
+    {
+        private readonly int[] PortNumbers;
+        private ServiceHost[] Hosts = new ServiceHost[0];
+
+        public StandInServer(StandInCamera[] cameras, double doseRate, TextWriter log,
+                             int acquisitionPortNumber = WCFURI.RemoteAcquisitionPortNumber,
+                             int diagnosticsPortNumber = WCFURI.RemoteDiagnosticsPortNumber,
+                             int integratedImagePortNumber = WCFURI.RemoteIntegratedImagePortNumber)
+        {
+            Acquisition = new RemoteAcquisitionService(cameras, doseRate);
+            Diagnostics = new RemoteDiagnosticsService(TextWriter.Synchronized(log));
+            IntegratedImage = new RemoteIntegratedImageService(Acquisition);
+            PortNumbers = new[] { acquisitionPortNumber, diagnosticsPortNumber, integratedImagePortNumber };
+        }
+
+        public RemoteAcquisitionService Acquisition { get; }
+        public RemoteDiagnosticsService Diagnostics { get; }
+        public RemoteIntegratedImageService IntegratedImage { get; }
+
+        public void Start()
+        {
+            Hosts = new[]
+            {
+                Host(Acquisition, typeof(IRemoteAcquisitionWCF), PortNumbers[0], WCFURI.RemoteAcquisitionURI, false),
+                Host(Diagnostics, typeof(IRemoteDiagnosticsWCF), PortNumbers[1], WCFURI.RemoteDiagnosticsURI, false),
+                Host(IntegratedImage, typeof(IRemoteIntegratedImageWCF), PortNumbers[2], WCFURI.RemoteIntegratedImageURI, true),
+            };
+            Hosts[0].Description.Endpoints[0].EndpointBehaviors.Add(new ClientRegistration(Acquisition));
+            foreach (var host in Hosts)
+            {
+                host.Open();
+            }
+        }
+
+        /// <summary>
+        /// Tells the connected clients ShuttingDown, then closes the hosts.
+        /// </summary>
+        public void Stop()
+        {
+            Acquisition.NotifyShuttingDown();
+            foreach (var host in Hosts)
+            {
+                try
+                {
+                    host.Close(TimeSpan.FromSeconds(1));
+                }
+                catch (Exception exception) when (exception is CommunicationException || exception is TimeoutException)
+                {
+                    host.Abort();
+                }
+            }
+
+            Hosts = new ServiceHost[0];
+        }
+
+        public void Dispose() { Stop(); }
+
+        private static ServiceHost Host(object service, Type contract, int portNumber, string uri, bool streamed)
+        {
+            var binding = new NetTcpBinding(SecurityMode.None);
+            if (streamed)
+            {
+                binding.TransferMode = TransferMode.Streamed;
+                binding.MaxReceivedMessageSize = long.MaxValue;
+                binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
+            }
+
+            var host = new ServiceHost(service);
+            host.AddServiceEndpoint(contract, binding, $"net.tcp://localhost:{portNumber}/{uri}");
+            return host;
+        }
+
+        /// <summary>
+        /// Remembers the callback channel of each client that calls the acquisition service.
+        /// </summary>
+        private sealed class ClientRegistration : IEndpointBehavior, IDispatchMessageInspector
+        {
+            private readonly RemoteAcquisitionService Acquisition;
+
+            public ClientRegistration(RemoteAcquisitionService acquisition) { Acquisition = acquisition; }
+
+            public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
+            {
+                Acquisition.AddClient(OperationContext.Current.GetCallbackChannel<IRemoteAcquisitionCallbacks>());
+                return null;
+            }
+
+            public void BeforeSendReply(ref Message reply, object correlationState) { }
+
+            public void ApplyDispatchBehavior(ServiceEndpoint endpoint, EndpointDispatcher endpointDispatcher)
+            {
+                endpointDispatcher.DispatchRuntime.MessageInspectors.Add(this);
+            }
+
+            public void AddBindingParameters(ServiceEndpoint endpoint, BindingParameterCollection bindingParameters) { }
+            public void ApplyClientBehavior(ServiceEndpoint endpoint, ClientRuntime clientRuntime) { }
+            public void Validate(ServiceEndpoint endpoint) { }
+        }
+    }
+
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    public sealed class RemoteDiagnosticsService : IRemoteDiagnosticsWCF
+    {
+        private readonly TextWriter Log;
+
+        public RemoteDiagnosticsService(TextWriter log) { Log = log; }
+
+        public void PrintDebug(string message) { Log.WriteLine($"Debug: {message}"); }
+        public void PrintResult(string message) { Log.WriteLine($"Result: {message}"); }
+
+        /// <summary>
+        /// The stand-in's own version: there is no plugin or DigitalMicrograph behind it.
+        /// </summary>
+        public int PluginVersion => GetType().Assembly.GetName().Version.Major;
+        public string DigitalMicrographVersion => $"stand-in {GetType().Assembly.GetName().Version}";
+
+        public bool ShowAcquiredImagesInDigitalMicrograph { get; set; }
+    }
+
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
+    public sealed class RemoteIntegratedImageService : IRemoteIntegratedImageWCF
+    {
+        private readonly RemoteAcquisitionService Acquisition;
+
+        public RemoteIntegratedImageService(RemoteAcquisitionService acquisition) { Acquisition = acquisition; }
+
+        public IntegratedImageStreamDetails GetIntegratedImageStream()
+        {
+            var image = Acquisition.MakeIntegratedImage();
+            return new IntegratedImageStreamDetails { Size = image.Length, Stream = new MemoryStream(image) };
+        }
+    }
+}
