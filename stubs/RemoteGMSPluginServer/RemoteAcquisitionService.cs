@@ -51,8 +51,9 @@ namespace RenlaVan.Stubs.RemoteGMSPluginServer
                     {
                         client.ShuttingDown(0);
                     }
-                    catch (Exception exception) when (exception is CommunicationException || exception is TimeoutException)
+                    catch (Exception)
                     {
+                        // Gone already: under Mono a broken connection throws socket errors here.
                     }
                 }
 

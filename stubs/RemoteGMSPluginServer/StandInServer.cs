@@ -1,6 +1,7 @@
 // Stand-in for the remote GMS plugin server: hosts the three services on net.tcp at localhost.
 // It starts and stops in-process, so tests use it as the program below does.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
@@ -15,6 +16,7 @@ namespace RenlaVan.Stubs.RemoteGMSPluginServer
     public sealed class StandInServer : IDisposable
     {
         private readonly int[] PortNumbers;
+        private readonly List<IContextChannel> Sessions = new List<IContextChannel>();
         private ServiceHost[] Hosts = new ServiceHost[0];
 
         public StandInServer(StandInCamera[] cameras, double doseRate, TextWriter log,
@@ -40,19 +42,26 @@ namespace RenlaVan.Stubs.RemoteGMSPluginServer
                 Host(Diagnostics, typeof(IRemoteDiagnosticsWCF), PortNumbers[1], WCFURI.RemoteDiagnosticsURI, false),
                 Host(IntegratedImage, typeof(IRemoteIntegratedImageWCF), PortNumbers[2], WCFURI.RemoteIntegratedImageURI, true),
             };
-            Hosts[0].Description.Endpoints[0].EndpointBehaviors.Add(new ClientRegistration(Acquisition));
             foreach (var host in Hosts)
             {
+                host.Description.Endpoints[0].EndpointBehaviors.Add(new ClientRegistration(this, host == Hosts[0] ? Acquisition : null));
                 host.Open();
             }
         }
 
         /// <summary>
-        /// Tells the connected clients ShuttingDown, then closes the hosts.
+        /// Tells the connected clients ShuttingDown, then ends their sessions and closes the hosts,
+        /// as the end of the server's process would: under Mono, closing a host leaves them open.
         /// </summary>
         public void Stop()
         {
             Acquisition.NotifyShuttingDown();
+            lock (Sessions)
+            {
+                Sessions.ForEach(session => session.Abort());
+                Sessions.Clear();
+            }
+
             foreach (var host in Hosts)
             {
                 try
@@ -86,17 +95,32 @@ namespace RenlaVan.Stubs.RemoteGMSPluginServer
         }
 
         /// <summary>
-        /// Remembers the callback channel of each client that calls the acquisition service.
+        /// Remembers the session of each calling client and, on the acquisition service, its
+        /// callback channel.
         /// </summary>
         private sealed class ClientRegistration : IEndpointBehavior, IDispatchMessageInspector
         {
+            private readonly StandInServer Server;
             private readonly RemoteAcquisitionService Acquisition;
 
-            public ClientRegistration(RemoteAcquisitionService acquisition) { Acquisition = acquisition; }
+            public ClientRegistration(StandInServer server, RemoteAcquisitionService acquisition)
+            {
+                Server = server;
+                Acquisition = acquisition;
+            }
 
             public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
             {
-                Acquisition.AddClient(OperationContext.Current.GetCallbackChannel<IRemoteAcquisitionCallbacks>());
+                var session = OperationContext.Current.Channel;
+                lock (Server.Sessions)
+                {
+                    if (!Server.Sessions.Contains(session))
+                    {
+                        Server.Sessions.Add(session);
+                    }
+                }
+
+                Acquisition?.AddClient(OperationContext.Current.GetCallbackChannel<IRemoteAcquisitionCallbacks>());
                 return null;
             }
 

@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.Xml;
@@ -84,30 +86,40 @@ namespace RenlaVan.Utilities.WCF
                 channelFactory = CreateChannelFactory(Binding, Address);
             }
 
-            // Aborted rather than closed: under Mono, closing an idle duplex channel waits out
-            // its close timeout.
-            var channel = (ICommunicationObject)channelFactory.CreateChannel();
+            // Under Mono, creating a net.tcp channel already connects. The channel is aborted
+            // rather than closed: under Mono, closing an idle duplex channel waits out its timeout.
+            ICommunicationObject channel = null;
             try
             {
+                channel = (ICommunicationObject)channelFactory.CreateChannel();
                 channel.Open();
                 return true;
             }
-            catch (Exception exception) when (exception is CommunicationException || exception is TimeoutException)
+            catch (Exception exception) when (IsConnectionLost(exception))
             {
+                // The current channel lost its connection too, and under Mono a duplex channel
+                // does not notice: its next call would wait out the send timeout. Drop it, so the
+                // next call opens a fresh channel.
+                lock (Sync)
+                {
+                    Abort();
+                }
+
                 return false;
             }
             finally
             {
-                channel.Abort();
+                channel?.Abort();
                 channelFactory.Abort();
             }
         }
 
         protected TResult DoRemoteCall<TResult>(Func<TChannel, TResult> call)
         {
-            var channel = CurrentChannel(null);
+            TChannel channel = null;
             try
             {
+                channel = CurrentChannel(null);
                 return call(channel);
             }
             catch (Exception exception) when (RecoverRemoteCall && IsConnectionLost(exception))
@@ -136,11 +148,17 @@ namespace RenlaVan.Utilities.WCF
             });
         }
 
+        /// <summary>
+        /// WCF reports a broken connection as a CommunicationException or a TimeoutException; under
+        /// Mono the net.tcp transport also lets the socket's IOException or SocketException through.
+        /// </summary>
         private static bool IsConnectionLost(Exception exception) =>
-            exception is CommunicationException && !(exception is FaultException) || exception is TimeoutException;
+            exception is CommunicationException && !(exception is FaultException) ||
+            exception is TimeoutException || exception is IOException || exception is SocketException;
 
         /// <summary>
-        /// Creates a channel when there is none, or when the given broken one is still current.
+        /// Creates a channel when there is none, or when the given broken one is still current;
+        /// under Mono this connects.
         /// </summary>
         private TChannel CurrentChannel(TChannel broken)
         {
