@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading;
 using Mono.Unix;
 using Mono.Unix.Native;
+using RenlaVan.Interfaces.WCF;
 
 namespace RenlaVan.Stubs.RemoteGMSPluginServer
 {
@@ -17,7 +18,7 @@ namespace RenlaVan.Stubs.RemoteGMSPluginServer
     {
         public static int Main(string[] args)
         {
-            var ports = new[] { 0, 0, 0 };
+            var ports = new[] { WCFURI.RemoteAcquisitionPortNumber, WCFURI.RemoteDiagnosticsPortNumber, WCFURI.RemoteIntegratedImagePortNumber };
             var doseRate = 0.0;
             var cameras = new List<StandInCamera>();
             for (var i = 0; i < args.Length; i++)
@@ -36,10 +37,7 @@ namespace RenlaVan.Stubs.RemoteGMSPluginServer
                 }
             }
 
-            var server = ports.All(port => port == 0)
-                ? new StandInServer(cameras.ToArray(), doseRate, Console.Out)
-                : new StandInServer(cameras.ToArray(), doseRate, Console.Out, ports[0], ports[1], ports[2]);
-            using (server)
+            using (var server = new StandInServer(cameras.ToArray(), doseRate, Console.Out, ports[0], ports[1], ports[2]))
             {
                 server.Start();
                 Console.WriteLine($"Stand-in remote GMS plugin server with {cameras.Count} cameras; Enter stops it.");

@@ -157,19 +157,24 @@ namespace RenlaVan.Stubs.RemoteGMSPluginServer
         public bool Revise()
         {
             var camera = Camera(SelectedCamera);
-            var area = ReadoutArea ?? new[] { 0, 0, camera.Height, camera.Width };
+            var area = Area(camera);
             return ExposureTime > 0 && BinningX >= 1 && BinningY >= 1 &&
                    area[0] >= 0 && area[1] >= 0 && area[0] < area[2] && area[1] < area[3] && area[2] <= camera.Height && area[3] <= camera.Width;
         }
+
+        /// <summary>
+        /// Top, left, bottom, right of the readout area, or of the whole camera when none is set.
+        /// </summary>
+        private int[] Area(StandInCamera camera) => ReadoutArea ?? new[] { 0, 0, camera.Height, camera.Width };
 
         public void Acquire() { Acquire(false); }
         public void AcquireWithFractions() { Acquire(true); }
 
         private void Acquire(bool withFractions)
         {
-            var camera = Camera(SelectedCamera);
-            var width = (ReadoutArea is null ? camera.Width : ReadoutArea[3] - ReadoutArea[1]) / BinningX;
-            var height = (ReadoutArea is null ? camera.Height : ReadoutArea[2] - ReadoutArea[0]) / BinningY;
+            var area = Area(Camera(SelectedCamera));
+            var width = (area[3] - area[1]) / BinningX;
+            var height = (area[2] - area[0]) / BinningY;
             var rotatedByQuarter = (int)TransposeSetting >= 256 && TransposeSetting != TransposeSetting.TransposeSetting_DigitalMicrograph;
             AcquisitionResultWidth = rotatedByQuarter ? height : width;
             AcquisitionResultHeight = rotatedByQuarter ? width : height;

@@ -7,9 +7,9 @@ using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Description;
 using System.ServiceModel.Dispatcher;
-using System.Xml;
 using RenlaVan.Interfaces.RemoteGMSPlugin;
 using RenlaVan.Interfaces.WCF;
+using RenlaVan.Utilities.WCF;
 
 namespace RenlaVan.Stubs.RemoteGMSPluginServer
 {
@@ -20,9 +20,7 @@ namespace RenlaVan.Stubs.RemoteGMSPluginServer
         private ServiceHost[] Hosts = new ServiceHost[0];
 
         public StandInServer(StandInCamera[] cameras, double doseRate, TextWriter log,
-                             int acquisitionPortNumber = WCFURI.RemoteAcquisitionPortNumber,
-                             int diagnosticsPortNumber = WCFURI.RemoteDiagnosticsPortNumber,
-                             int integratedImagePortNumber = WCFURI.RemoteIntegratedImagePortNumber)
+                             int acquisitionPortNumber, int diagnosticsPortNumber, int integratedImagePortNumber)
         {
             Acquisition = new RemoteAcquisitionService(cameras, doseRate);
             Diagnostics = new RemoteDiagnosticsService(TextWriter.Synchronized(log));
@@ -81,16 +79,8 @@ namespace RenlaVan.Stubs.RemoteGMSPluginServer
 
         private static ServiceHost Host(object service, Type contract, int portNumber, string uri, bool streamed)
         {
-            var binding = new NetTcpBinding(SecurityMode.None);
-            if (streamed)
-            {
-                binding.TransferMode = TransferMode.Streamed;
-                binding.MaxReceivedMessageSize = long.MaxValue;
-                binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
-            }
-
             var host = new ServiceHost(service);
-            host.AddServiceEndpoint(contract, binding, $"net.tcp://localhost:{portNumber}/{uri}");
+            host.AddServiceEndpoint(contract, WCFBinding.Create(streamed), $"net.tcp://localhost:{portNumber}/{uri}");
             return host;
         }
 

@@ -3,7 +3,7 @@ namespace RenlaVan.Interfaces.WCF
     public interface IProxy
     {
         /// <summary>
-        /// Builds the endpoint and channel factory; touches no network.
+        /// Builds the endpoint address; touches no network.
         /// </summary>
         void Connect();
 

@@ -64,8 +64,6 @@ namespace RenlaVan.Utilities.Notifications
 
         private Notification(string name) { Inner = (Notification<bool>)name; }
 
-        public string Name => Inner.Name;
-
         public static explicit operator Notification(string name) => new Notification(name);
 
         public void Associate(IDisposeStack disposeStack, Action handler)

@@ -3,7 +3,6 @@ using System.IO;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
-using System.Xml;
 using RenlaVan.Interfaces.Dispose;
 using RenlaVan.Interfaces.MultiPC;
 using RenlaVan.Interfaces.WCF;
@@ -22,7 +21,6 @@ namespace RenlaVan.Utilities.WCF
         private readonly bool RecoverRemoteCall;
         private readonly bool RethrowExceptionOnRemoteCall;
 
-        private Binding Binding;
         private EndpointAddress Address;
         private ChannelFactory<TChannel> ChannelFactory;
         private TChannel Channel;
@@ -49,18 +47,9 @@ namespace RenlaVan.Utilities.WCF
 
         void IProxy.Connect()
         {
-            var binding = new NetTcpBinding(SecurityMode.None);
-            if (StreamingMode)
-            {
-                binding.TransferMode = TransferMode.Streamed;
-                binding.MaxReceivedMessageSize = long.MaxValue;
-                binding.ReaderQuotas = XmlDictionaryReaderQuotas.Max;
-            }
-
             lock (Sync)
             {
                 Close();
-                Binding = binding;
                 Address = new EndpointAddress($"net.tcp://{ServerModel.HostName}:{EndpointPortNumber}/{RawURI}");
             }
         }
@@ -83,7 +72,7 @@ namespace RenlaVan.Utilities.WCF
                     return false;
                 }
 
-                channelFactory = CreateChannelFactory(Binding, Address);
+                channelFactory = CreateChannelFactory(WCFBinding.Create(StreamingMode), Address);
             }
 
             // Under Mono, creating a net.tcp channel already connects. The channel is aborted
@@ -167,7 +156,7 @@ namespace RenlaVan.Utilities.WCF
                 if (Channel is null || Channel == broken)
                 {
                     Abort();
-                    ChannelFactory = CreateChannelFactory(Binding, Address);
+                    ChannelFactory = CreateChannelFactory(WCFBinding.Create(StreamingMode), Address);
                     Channel = ChannelFactory.CreateChannel();
                 }
 
@@ -178,7 +167,6 @@ namespace RenlaVan.Utilities.WCF
         private void Close()
         {
             Abort();
-            Binding = null;
             Address = null;
         }
 
@@ -190,12 +178,6 @@ namespace RenlaVan.Utilities.WCF
             ChannelFactory = null;
         }
 
-        public virtual void Dispose()
-        {
-            lock (Sync)
-            {
-                Close();
-            }
-        }
+        public virtual void Dispose() { ProxyItf.Disconnect(); }
     }
 }
