@@ -49,58 +49,58 @@ namespace RenlaVan.Proxies
 
         void IRemoteAcquisition.Initialize()
         {
-            // The channel is cast to IRemoteAcquisition, so every member of this proxy forwards to
+            // The channel is an IRemoteAcquisition, so every member of this proxy forwards to
             // the same-named member on the service contract; the server performs the work and this
             // class only relays arguments and results.
-            this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).Initialize()
+            this.DoRemoteCall(channel => channel.Initialize()
             );
         }
 
-        int IRemoteAcquisition.CameraCount => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).CameraCount);
+        int IRemoteAcquisition.CameraCount => this.DoRemoteCall(channel => channel.CameraCount);
 
-        string IRemoteAcquisition.GetCameraName(int index) => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).GetCameraName(index));
+        string IRemoteAcquisition.GetCameraName(int index) => this.DoRemoteCall(channel => channel.GetCameraName(index));
 
         string IRemoteAcquisition.GetCameraLocation(int index) => this.DoRemoteCall(
-             channel => ((IRemoteAcquisition)channel).GetCameraLocation(index));
+             channel => channel.GetCameraLocation(index));
 
-        double IRemoteAcquisition.GetCameraPixelSizeX(int index) => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).GetCameraPixelSizeX(index));
+        double IRemoteAcquisition.GetCameraPixelSizeX(int index) => this.DoRemoteCall(channel => channel.GetCameraPixelSizeX(index));
 
-        double IRemoteAcquisition.GetCameraPixelSizeY(int index) => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).GetCameraPixelSizeY(index));
+        double IRemoteAcquisition.GetCameraPixelSizeY(int index) => this.DoRemoteCall(channel => channel.GetCameraPixelSizeY(index));
 
-        void IRemoteAcquisition.SelectCamera(int index) => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).SelectCamera(index)
+        void IRemoteAcquisition.SelectCamera(int index) => this.DoRemoteCall(channel => channel.SelectCamera(index)
             );
 
         int IRemoteAcquisition.SelectedCamera =>
-            this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).SelectedCamera));
+            this.DoRemoteCall(channel => channel.SelectedCamera);
 
-        bool IRemoteAcquisition.IsCameraRetractable(int index) => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).IsCameraRetractable(index));
+        bool IRemoteAcquisition.IsCameraRetractable(int index) => this.DoRemoteCall(channel => channel.IsCameraRetractable(index));
 
-        bool IRemoteAcquisition.IsCameraInserted(int index) => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).IsCameraInserted(index));
+        bool IRemoteAcquisition.IsCameraInserted(int index) => this.DoRemoteCall(channel => channel.IsCameraInserted(index));
 
-        void IRemoteAcquisition.InsertCamera(int index) => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).InsertCamera(index)
+        void IRemoteAcquisition.InsertCamera(int index) => this.DoRemoteCall(channel => channel.InsertCamera(index)
             );
 
-        void IRemoteAcquisition.RetractCamera(int index) => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).RetractCamera(index)
+        void IRemoteAcquisition.RetractCamera(int index) => this.DoRemoteCall(channel => channel.RetractCamera(index)
             );
 
         double IRemoteAcquisition.ExposureTime
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).ExposureTime));
+            get => this.DoRemoteCall(channel => channel.ExposureTime);
             // Each setter is a separate round trip, so setting several acquisition parameters in a
             // row costs one remote call apiece.
-            set => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).ExposureTime = value));
+            set => this.DoRemoteCall(channel => channel.ExposureTime = value);
         }
 
         int IRemoteAcquisition.BinningX
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).BinningX));
-            set => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).BinningX = value));
+            get => this.DoRemoteCall(channel => channel.BinningX);
+            set => this.DoRemoteCall(channel => channel.BinningX = value);
         }
 
         int IRemoteAcquisition.BinningY
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).BinningY));
-            set => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).BinningY = value));
+            get => this.DoRemoteCall(channel => channel.BinningY);
+            set => this.DoRemoteCall(channel => channel.BinningY = value);
         }
 
         /// <summary>
@@ -108,89 +108,89 @@ namespace RenlaVan.Proxies
         /// decides whether the rectangle is valid for the selected camera.
         /// </summary>
         void IRemoteAcquisition.SetReadoutArea(int top, int left, int bottom, int right) => this.DoRemoteCall(
-            channel => ((IRemoteAcquisition)channel).SetReadoutArea(top, left, bottom, right)
+            channel => channel.SetReadoutArea(top, left, bottom, right)
             );
 
         void IRemoteAcquisition.ResetReadoutArea() =>
-            this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).ResetReadoutArea());
+            this.DoRemoteCall(channel => channel.ResetReadoutArea());
 
         AcquisitionProcessingOption IRemoteAcquisition.ProcessingOption
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).ProcessingOption));
-            set => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).ProcessingOption = value));
+            get => this.DoRemoteCall(channel => channel.ProcessingOption);
+            set => this.DoRemoteCall(channel => channel.ProcessingOption = value);
         }
 
         bool IRemoteAcquisition.UsePackedData
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).UsePackedData));
-            set => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).UsePackedData = value));
+            get => this.DoRemoteCall(channel => channel.UsePackedData);
+            set => this.DoRemoteCall(channel => channel.UsePackedData = value);
         }
 
         double IRemoteAcquisition.FractionExposureTime
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).FractionExposureTime));
+            get => this.DoRemoteCall(channel => channel.FractionExposureTime);
             set => this.DoRemoteCall(
-                channel => (((IRemoteAcquisition)channel).FractionExposureTime = value)
+                channel => channel.FractionExposureTime = value
             );
         }
 
         AcquisitionReadMode IRemoteAcquisition.ReadMode
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).ReadMode));
+            get => this.DoRemoteCall(channel => channel.ReadMode);
             set => this.DoRemoteCall(
-                channel => (((IRemoteAcquisition)channel).ReadMode = value)
+                channel => channel.ReadMode = value
             );
         }
 
         TransposeSetting IRemoteAcquisition.TransposeSetting
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).TransposeSetting));
+            get => this.DoRemoteCall(channel => channel.TransposeSetting);
             set => this.DoRemoteCall(
-                channel => (((IRemoteAcquisition)channel).TransposeSetting = value)
+                channel => channel.TransposeSetting = value
             );
         }
 
         string IRemoteAcquisition.StoragePath
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).StoragePath));
+            get => this.DoRemoteCall(channel => channel.StoragePath);
             set => this.DoRemoteCall(
-                channel => (((IRemoteAcquisition)channel).StoragePath = value)
+                channel => channel.StoragePath = value
             );
         }
 
         string IRemoteAcquisition.StorageFilename
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).StorageFilename));
+            get => this.DoRemoteCall(channel => channel.StorageFilename);
             set => this.DoRemoteCall(
-                channel => (((IRemoteAcquisition)channel).StorageFilename = value)
+                channel => channel.StorageFilename = value
             );
         }
 
         FractionsFileFormat IRemoteAcquisition.StorageFileFormat
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).StorageFileFormat));
+            get => this.DoRemoteCall(channel => channel.StorageFileFormat);
             set => this.DoRemoteCall(
-                channel => (((IRemoteAcquisition)channel).StorageFileFormat = value)
+                channel => channel.StorageFileFormat = value
             );
         }
 
         bool IRemoteAcquisition.StoreDarkReferenceImage
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).StoreDarkReferenceImage));
+            get => this.DoRemoteCall(channel => channel.StoreDarkReferenceImage);
             set => this.DoRemoteCall(
-                channel => (((IRemoteAcquisition)channel).StoreDarkReferenceImage = value)
+                channel => channel.StoreDarkReferenceImage = value
             );
         }
 
         bool IRemoteAcquisition.StoreGainReferenceImage
         {
-            get => this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).StoreGainReferenceImage));
+            get => this.DoRemoteCall(channel => channel.StoreGainReferenceImage);
             set => this.DoRemoteCall(
-                channel => (((IRemoteAcquisition)channel).StoreGainReferenceImage = value)
+                channel => channel.StoreGainReferenceImage = value
             );
         }
 
-        bool IRemoteAcquisition.ValidateStoragePath() => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).ValidateStoragePath()
+        bool IRemoteAcquisition.ValidateStoragePath() => this.DoRemoteCall(channel => channel.ValidateStoragePath()
             );
 
         /// <summary>
@@ -198,39 +198,39 @@ namespace RenlaVan.Proxies
         /// not on this workstation.
         /// </summary>
         int IRemoteAcquisition.GetAvailableMegabytesOnStorageLocation() =>
-            this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).GetAvailableMegabytesOnStorageLocation());
+            this.DoRemoteCall(channel => channel.GetAvailableMegabytesOnStorageLocation());
 
         /// <summary>
         /// The boolean result comes from the server unchanged; this proxy does not interpret it.
         /// </summary>
-        bool IRemoteAcquisition.Revise() => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).Revise()
+        bool IRemoteAcquisition.Revise() => this.DoRemoteCall(channel => channel.Revise()
             );
 
         /// <summary>
         /// Result details are read back with separate calls after the acquisition, so they describe
         /// whatever the server holds as its latest result when each one is read.
         /// </summary>
-        void IRemoteAcquisition.Acquire() => this.DoRemoteCall(channel => ((IRemoteAcquisition)channel).Acquire()
+        void IRemoteAcquisition.Acquire() => this.DoRemoteCall(channel => channel.Acquire()
             );
 
         void IRemoteAcquisition.AcquireWithFractions() => this.DoRemoteCall(
-            channel => ((IRemoteAcquisition)channel).AcquireWithFractions()
+            channel => channel.AcquireWithFractions()
             );
 
         int IRemoteAcquisition.AcquisitionResultWidth =>
-            this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).AcquisitionResultWidth));
+            this.DoRemoteCall(channel => channel.AcquisitionResultWidth);
 
         int IRemoteAcquisition.AcquisitionResultHeight =>
-            this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).AcquisitionResultHeight));
+            this.DoRemoteCall(channel => channel.AcquisitionResultHeight);
 
         PixelFormat IRemoteAcquisition.AcquisitionResultPixelFormat =>
-            this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).AcquisitionResultPixelFormat));
+            this.DoRemoteCall(channel => channel.AcquisitionResultPixelFormat);
 
         int IRemoteAcquisition.AcquisitionResultNumberOfFractions =>
-            this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).AcquisitionResultNumberOfFractions));
+            this.DoRemoteCall(channel => channel.AcquisitionResultNumberOfFractions);
 
         double IRemoteAcquisition.AcquisitionResultDoseRate =>
-            this.DoRemoteCall(channel => (((IRemoteAcquisition)channel).AcquisitionResultDoseRate));
+            this.DoRemoteCall(channel => channel.AcquisitionResultDoseRate);
 
         /// <summary>
         /// Notifications come from the base class, which was given a RemoteAcquisitionCallbacksSink
